@@ -48,6 +48,7 @@ public class UserSettings : MonoBehaviour
 		singleton = this;
 		DontDestroyOnLoad(gameObject);
 		input = new InputActions();
+		playerClass = Classes.Sniper;
 		if(File.Exists(Application.dataPath + "/Settings/Options.json"))
 		{
 			UserSettings_Values options =  JsonUtility.FromJson<UserSettings_Values>(File.ReadAllText(Application.dataPath + "/Settings/Options.json"));
@@ -64,7 +65,6 @@ public class UserSettings : MonoBehaviour
 			Debug.Log("--- Loaded saved Keybinds ---");
 			
 		}
-		playerClass = Classes.Sniper;
 	}
 	private void OnApplicationQuit()
 	{
