@@ -104,7 +104,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         public T GetComponent<T>()
         {
@@ -212,7 +211,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.FrameTime;
-        public static float fixedDeltaTime => Engine.FrameTime;
         public static float time { get; internal set; }
     }
 

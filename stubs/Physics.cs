@@ -33,8 +33,8 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                velocity = (velocity + force * Time.fixedDeltaTime + change) * Mathf.Clamp01(1 - drag * Time.fixedDeltaTime);
-                transform.position += velocity * Time.fixedDeltaTime;
+                velocity = (velocity + force * Time.deltaTime + change) * Mathf.Clamp01(1 - drag * Time.deltaTime);
+                transform.position += velocity * Time.deltaTime;
             }
             force = change = Vector3.zero;
         }

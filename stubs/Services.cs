@@ -32,7 +32,6 @@ namespace Unity.Services.Authentication
         public static AuthenticationService Instance { get; } = new AuthenticationService();
         public event Action SignedIn;
         public bool IsSignedIn { get; private set; }
-        public string PlayerId { get; private set; }
 
         public async Task SignInAnonymouslyAsync()
         {
@@ -41,7 +40,6 @@ namespace Unity.Services.Authentication
                 throw new InvalidOperationException("Unity Services are not initialized");
             }
             await Task.Yield();
-            PlayerId = Guid.NewGuid().ToString("N");
             IsSignedIn = true;
             SignedIn?.Invoke();
         }
