@@ -410,12 +410,9 @@ namespace UnityEngine
 
         static void SendAll(string message)
         {
-            foreach (MonoBehaviour b in Running())
+            foreach (MonoBehaviour b in Running().Where(b => b.started))
             {
-                if (b.started && b.enabled && !b.destroyed)
-                {
-                    Send(b, message);
-                }
+                Send(b, message);
             }
         }
 

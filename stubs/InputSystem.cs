@@ -239,7 +239,7 @@ namespace UnityEngine.InputSystem
                 return (TValue)(object)bindingList.Select(b => InputSystem.FindControl(b.effectivePath)).OfType<Vector2Control>().Select(c => c.value).FirstOrDefault();
             }
             float value = bindingList.Any(b => b.isComposite)
-                ? bindingList.Where(b => b.name == "positive" && Pressed(b)).Count() - bindingList.Where(b => b.name == "negative" && Pressed(b)).Count()
+                ? bindingList.Count(b => b.name == "positive" && Pressed(b)) - bindingList.Count(b => b.name == "negative" && Pressed(b))
                 : PressedNow() ? 1 : 0;
             return (TValue)(object)Math.Clamp(value, -1f, 1f);
         }
