@@ -5,15 +5,21 @@ using UnityEngine.UI;
 public class Class_Selection : MonoBehaviour
 {
     [SerializeField] private TMP_Text classNameText;
+    private UserSettings.Empty_Delegate onClassChange;
 
     // Start is called before the first frame update
     void Start()
     {
-        UserSettings.singleton.OnPlayerClassChange += () =>
+        UserSettings.singleton.OnPlayerClassChange += onClassChange = () =>
         {
             classNameText.text = System.Enum.GetName(typeof(Classes), UserSettings.singleton.playerClass);
         };
         UserSettings.singleton.ChangePlayerClass((int)UserSettings.singleton.playerClass);
+    }
+
+    void OnDestroy()
+    {
+        UserSettings.singleton.OnPlayerClassChange -= onClassChange;
     }
 
     public void ChangeClass(bool Right)

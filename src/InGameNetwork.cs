@@ -24,13 +24,13 @@ public class InGameNetwork : NetworkBehaviour
 
     public void SpawnPlayer(ulong clientId)
     {
-        SpawnPlayer_ServerRpc(clientId);
+        SpawnPlayer_ServerRpc(clientId, (int)UserSettings.singleton.playerClass);
     }
     [ServerRpc(RequireOwnership = false)] 
-    private void SpawnPlayer_ServerRpc(ulong clientId)
+    private void SpawnPlayer_ServerRpc(ulong clientId, int playerClass)
     {
         Transform spawnPoint = FindSafeSpawnPoint();
-        GameObject player = Instantiate(InGameManager.singleton.playerPrefabs[(int)UserSettings.singleton.playerClass],
+        GameObject player = Instantiate(InGameManager.singleton.playerPrefabs[playerClass],
         Vector3.zero,Quaternion.identity);
         player.GetComponent<NetworkObject>().SpawnWithOwnership(clientId);
         player.GetComponent<Player_Handler>().SpawnInit_ClientRpc(spawnPoint.position);

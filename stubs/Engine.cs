@@ -397,6 +397,10 @@ namespace UnityEngine
             foreach (Component c in g.components)
             {
                 Switch(c, false);
+                if (c is MonoBehaviour b && b.awoken)
+                {
+                    Send(b, "OnDestroy");
+                }
                 c.destroyed = true;
             }
             g.destroyed = true;

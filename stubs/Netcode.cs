@@ -64,6 +64,10 @@ namespace Unity.Netcode
     {
         public NetworkObject NetworkObject => GetComponentInParent<NetworkObject>();
         public bool IsOwner => NetworkObject is NetworkObject o && o.IsSpawned && o.OwnerClientId == NetworkManager.Singleton.LocalClientId;
+
+        public virtual void OnDestroy()
+        {
+        }
     }
 
     public enum RpcDelivery { Reliable, Unreliable }

@@ -58,9 +58,13 @@ public class MenuTests : GameTest
         Assert.Equal("Weabo", Text("ClassName"));
         Run("click Next", "click Next");
         Assert.Equal("Pistoleer", Text("ClassName"));
+        TMPro.TMP_Text left = Find<TMPro.TMP_Text>("ClassName");
         Run("click Back", "wait");
         Assert.Equal("MainMenu", Engine.sceneName);
         Assert.Equal(Classes.Pistoleer, UserSettings.singleton.playerClass);
+        Run("click Classes", "wait 5", "click Next");
+        Assert.Equal("Weabo", Text("ClassName"));
+        Assert.Equal("Pistoleer", left.text);
     }
 
     [Fact]

@@ -29,6 +29,10 @@ public class MovementTests : GameTest
         Assert.True(mc.rb.velocity.y > 7);
         Run("wait 5", "press Space", "release Space");
         Assert.True(mc.rb.velocity.y < 7);
+        Run("wait 100");
+        Object.Destroy(mc.transform.root.gameObject);
+        Run("wait", "press Space");
+        Assert.True(mc.rb.velocity.y < 1);
     }
 
     [Theory]
@@ -38,6 +42,7 @@ public class MovementTests : GameTest
     {
         Run("press W", "press Space", "release Space", "wait 5");
         Assert.Equal(3, mc.currentState);
+        Assert.True(mc.rb.velocity.y > 1);
         Assert.True(Find<Camera_Controller>().transform.rotation.z > 0.02f);
         Run("press " + key, "wait");
         Assert.Equal(2, mc.currentState);

@@ -64,6 +64,12 @@ public class Movement_Controller : NetworkBehaviour
         inputActions.UserKeybinds.Jump.performed += Jumps;
     }
 
+    public override void OnDestroy()
+    {
+        inputActions.UserKeybinds.Jump.performed -= Jumps;
+        base.OnDestroy();
+    }
+
     /// <summary>
     /// Stops the game from regenerating collision
     /// </summary>
@@ -202,10 +208,10 @@ public class Movement_Controller : NetworkBehaviour
 
         //Projects velocity onto the wallrunning speed
         if (Vector3.Dot(wForward, orientation.forward) > 0) //Normal direction
-            rb.velocity = wForward * rb.velocity.magnitude * .75f;
+            rb.velocity = wForward * rb.velocity.magnitude * .75f + Vector3.up * rb.velocity.y;
         else
         {
-            rb.velocity = -wForward * rb.velocity.magnitude * .75f; //Lower speed
+            rb.velocity = -wForward * rb.velocity.magnitude * .75f + Vector3.up * rb.velocity.y; //Lower speed
         }
 
         if (recentlyGrounded) //Wallrunning lateral to the wall, no falling down while wallrunning, to try and achieve "momentum"
