@@ -33,7 +33,7 @@ public class MainMenu_Controller : MonoBehaviour
         input = UserSettings.input;
         StartCoroutine(Initialize_Routine());
         
-        input.MenuKeybinds.Back.performed += context => ReturnTePrevMenu();
+        input.MenuKeybinds.Back.performed += context => ReturnToPrevMenu();
         input.MenuKeybinds.Enable();
         
     }
@@ -58,7 +58,7 @@ public class MainMenu_Controller : MonoBehaviour
 
     
 
-    private void ReturnTePrevMenu()
+    private void ReturnToPrevMenu()
     {
         if (currentMenu.prevMenuID == -1)
         {

@@ -13,7 +13,7 @@ public class ServicesSetup : MonoBehaviour
     public static int maximumConnections = 11;
     public static string joinCode;
 
-    public static event ReturnEmpty_Delegate OnServicesSingedIn;
+    public static event ReturnEmpty_Delegate OnServicesSignedIn;
     public static event ReturnEmpty_Delegate OnRelayJoinFailed, OnRelayJoinStarted;
     public static event ReturnString_Delegate OnRelayJoined;
 
@@ -32,7 +32,7 @@ public class ServicesSetup : MonoBehaviour
         await UnityServices.InitializeAsync();
         AuthenticationService.Instance.SignedIn += () =>
         {
-            OnServicesSingedIn?.Invoke();
+            OnServicesSignedIn?.Invoke();
         };
         await AuthenticationService.Instance.SignInAnonymouslyAsync();
         UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
