@@ -79,11 +79,11 @@ public class MainMenu_Controller : MonoBehaviour
         currentMenu = menus[i];
         OnMenuChanged?.Invoke(this, new OnMenuChange_EventArgs(currentMenu));
     }
-    public void ChangeMenu(string i)
+    public void ChangeMenu(string menuName)
     {
         foreach (Menu m in menus)
         {
-            if (i == m.name)
+            if (menuName == m.name)
             {
                 currentMenu = m;
                 OnMenuChanged?.Invoke(this, new OnMenuChange_EventArgs(m));

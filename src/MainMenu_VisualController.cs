@@ -15,7 +15,7 @@ public class MainMenu_VisualController : MonoBehaviour
     [SerializeField] private GameObject loadLevelSliderUI, loadingLevelUI, MenuUI;
     [SerializeField] private Slider levelLoadingBar;
     private UserSettings settings;
-    private Level_Controller gameController;
+    private Level_Controller levelController;
 
 
     
@@ -35,7 +35,7 @@ public class MainMenu_VisualController : MonoBehaviour
     void Start()
     {
         settings = UserSettings.singleton;
-        gameController = Level_Controller.singleton;
+        levelController = Level_Controller.singleton;
         UpdateAllVisuals();
     }
 
@@ -65,7 +65,7 @@ public class MainMenu_VisualController : MonoBehaviour
     public IEnumerator Initialize()
     {
         yield return null;
-        levelLoadingBar.value = gameController.progressValue;
+        levelLoadingBar.value = levelController.progressValue;
 
         ServicesSetup.OnRelayJoinStarted -= ServicesSetup_OnRelayJoinStarted;
         ServicesSetup.OnRelayJoined -= ServicesSetup_OnRelayJoined;
@@ -100,7 +100,7 @@ public class MainMenu_VisualController : MonoBehaviour
     {
         while(true)
         {
-            levelLoadingBar.value = gameController.progressValue;
+            levelLoadingBar.value = levelController.progressValue;
             yield return null;
         }
     }

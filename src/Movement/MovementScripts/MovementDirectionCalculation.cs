@@ -40,13 +40,13 @@ public class MovementDirectionCalculation : MonoBehaviour
         }
     }
 
-    private Vector3 AirMovement(Vector3 vector3)
+    private Vector3 AirMovement(Vector3 direction)
     {
-        var projection = Vector3.Project(mc.rb.velocity, vector3);
-        bool isFacingAway = Vector3.Dot(vector3, projection) <= 0;
+        var projection = Vector3.Project(mc.rb.velocity, direction);
+        bool isFacingAway = Vector3.Dot(direction, projection) <= 0;
         if (projection.magnitude < mc.states[mc.currentState].drag || isFacingAway)
         {
-            Vector3 velocity = vector3.normalized * mc.states[mc.currentState].speed;
+            Vector3 velocity = direction.normalized * mc.states[mc.currentState].speed;
             if (!isFacingAway)
                 velocity = Vector3.ClampMagnitude(velocity, mc.states[mc.currentState].drag - projection.magnitude);
             else 

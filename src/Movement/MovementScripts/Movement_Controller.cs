@@ -259,12 +259,12 @@ public class Movement_Controller : NetworkBehaviour
         }
     }
 
-    void StopWallrun(bool v)
+    void StopWallrun(bool jumped)
     {
         _gravity = gravity;
         currentState = isGrounded? 1 : 2;
 
-        if (v)
+        if (jumped)
         {
             cooldownTimer = cooldownTime;
             rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z) + wallHit.normal * states[currentState].jump + Vector3.up * states[currentState].jump;

@@ -34,8 +34,8 @@ public class InGameManager : MonoBehaviour
 
         if (NetworkManager.Singleton.IsServer || NetworkManager.Singleton.IsHost)
         {
-            GameObject networkManager = Instantiate(networkPrefab);
-            networkManager.GetComponent<InGameNetwork>().GetComponent<NetworkObject>().Spawn(false);
+            GameObject network = Instantiate(networkPrefab);
+            network.GetComponent<InGameNetwork>().GetComponent<NetworkObject>().Spawn(false);
         }
     }
 

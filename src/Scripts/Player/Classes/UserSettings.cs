@@ -146,21 +146,21 @@ public class UserSettings : MonoBehaviour
 	}
 	void SetBinding(string mouseKey, Key keyboardKey,InputAction action,int bindingID,KeybindUI keybindUI)
 	{
-		foreach (var mod in input.asset.FindActionMap("UserKeybinds"))
+		foreach (var userAction in input.asset.FindActionMap("UserKeybinds"))
 		{
-			for (int i = 0; i < mod.bindings.Count; i++)
+			for (int i = 0; i < userAction.bindings.Count; i++)
 			{
-				if(action.name == mod.name)
+				if(action.name == userAction.name)
 				{
 					if(mouseKey != string.Empty)
 					{
-						mod.ApplyBindingOverride(bindingID,mouseKey);
+						userAction.ApplyBindingOverride(bindingID,mouseKey);
 					}
 					else
 					{
-						mod.ApplyBindingOverride(bindingID,"<Keyboard>/" + keyboardKey.ToString());
+						userAction.ApplyBindingOverride(bindingID,"<Keyboard>/" + keyboardKey.ToString());
 					}
-					OnKeybindChange?.Invoke(input.FindAction(mod.name),keybindUI);
+					OnKeybindChange?.Invoke(input.FindAction(userAction.name),keybindUI);
 					return;
 				}
 			}
